@@ -1,0 +1,252 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Plugin.Toast;
+using Xamarin.Essentials;
+using Plugin.Toast.Abstractions;
+using Microsoft.AppCenter.Analytics;
+
+namespace Universal_QR_Code
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DecodedQR : ContentPage
+    {
+        public static bool decodepage = true;
+
+        public DecodedQR()
+        {
+            InitializeComponent();
+
+            loadingBar.IsVisible = true;
+            loadingBar.IsRunning = true;
+
+            testoresult.Text = App.risultato;
+            if (Device.RuntimePlatform == "iOS")
+            {
+                admobview.AdUnitId = "ca-app-pub-0000000000000000/0000000001";
+            }
+            else if (Device.RuntimePlatform == "Android")
+            {
+                admobview.AdUnitId = "ca-app-pub-0000000000000000/0000000002";
+
+            }
+
+            try
+            {
+                if (Preferences.Get("unlocked", false) == false)
+                {
+                    admobview.IsVisible = true;
+
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+
+            CheckResult(App.risultato);
+        }
+
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+           
+        }
+
+        protected override void OnDisappearing()
+        {
+            decodepage = false;     
+
+        }
+
+
+
+
+
+        public async void CheckResult(string ok)
+        {
+            bool risultatoURI = false;
+            string guard = ok.ToLower();
+            if (guard.Contains("http") == false && guard.Contains("."))
+            {
+                risultatoURI = Uri.IsWellFormedUriString("http://" + ok, UriKind.Absolute);
+
+                if (risultatoURI)
+                {
+                    ok = "http://" + ok;
+                }
+                else
+                {
+                    openlink.IsVisible = false;
+                }
+
+
+            }
+            if (Uri.IsWellFormedUriString(ok, UriKind.Absolute) || risultatoURI == true || (guard.Contains("www") && guard.Contains(" ") == false) || (guard.Contains("www") && guard.Contains("http") && ok.Contains(" ") == false) || (guard.Contains("http") && ok.Contains(" ") == false))
+            {
+                testoresult.Text = ok;
+                openlink.IsVisible = true;
+
+            }
+            else
+            {
+                openlink.IsVisible = false;
+
+            }
+
+            Class1 webcheck = new Class1();
+            webcheck.LinkOTesto = ok;
+            if (risultatoURI || guard.Contains("www.") || guard.Contains("http:") || guard.Contains(".it") || guard.Contains(".com"))
+            {
+
+                webcheck.ImageUri = new Uri("ms-appx:///Assets/Microsoft_Edge_logo.png");
+
+            }
+            else
+            {
+
+                webcheck.ImageUri = new Uri("ms-appx:///Assets/default_textlogo.png");
+
+            }
+
+            loadingBar.IsRunning = false;
+            loadingBar.IsVisible = false;
+
+
+            if (App.historydasalvare)
+            {
+                SalvaHistory.SaveToStorage(webcheck);
+            }
+
+
+            try
+            {
+                if (openlink.IsVisible && IsWebLink(testoresult.Text) && Preferences.Get("toggledlink", true) == true)
+                {
+                    await Task.Delay(2000);
+
+                    if (!await Launcher.TryOpenAsync(testoresult.Text))
+                    {
+                        await Launcher.OpenAsync(testoresult.Text);
+
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            try
+            {
+                if (Preferences.Get("unlocked", false) == false)
+                {
+                    DependencyService.Get<IAdmobInterstitialAds>().ShowAd();
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            try
+            {
+                Analytics.TrackEvent("decoded_qr_riuscito");
+                DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("decoded_qr_riuscito");
+            }
+            catch (Exception)
+            {
+
+            }
+
+            loadingBar.IsRunning = false;
+            loadingBar.IsVisible = false;
+        }
+
+
+        private static bool IsWebLink(string text)
+        {
+            return Uri.TryCreate(text, UriKind.Absolute, out Uri uri)
+                && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+
+        private async void openlink_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!await Launcher.TryOpenAsync(testoresult.Text))
+                {
+                    await Launcher.OpenAsync(testoresult.Text);
+
+                }
+
+            }
+            catch (Exception)
+            {
+
+            }
+
+        }
+
+        private async void copy_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+
+                await Clipboard.SetTextAsync(testoresult.Text);
+                try
+                {
+                    Analytics.TrackEvent("copied_qr");
+                    DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("copied_qr");
+                }
+                catch (Exception)
+                {
+
+                }
+                try
+                {
+                    CrossToastPopUp.Current.ShowToastSuccess("Copied", ToastLength.Short);
+
+                }
+                catch (Exception)
+                {
+                    copy.Text = "COPIED";
+                    copy.BackgroundColor = Color.Green;
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+
+        private async void share_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+
+                await Share.RequestAsync(new ShareTextRequest
+                {
+                    Subject = "From QR Code scan",
+                    Text = testoresult.Text,
+                    Title = "From QR Code scan",
+                    Uri = testoresult.Text
+                });
+                try
+                {
+                    Analytics.TrackEvent("shared_qr");
+                    DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("shared_qr");
+                }
+                catch (Exception)
+                {
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Xamarin.Forms;
+using System.Runtime.Serialization;
+using Plugin.Media.Abstractions;
+using System.Text.RegularExpressions;
+
+
+namespace Universal_QR_Code
+{
+    class SalvaHistory
+    {
+        
+        static string ReplaceHexadecimalSymbols(string txt)
+        {
+            string r = "[\x00-\x08\x0B\x0C\x0E-\x1F\x7F]";
+            return Regex.Replace(txt, r, "", RegexOptions.Compiled);
+        }
+        public static void RemoveItemFromList(object ok)
+        {
+            try
+            {
+                Class1 oki = ok as Class1;
+                string path =  System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "History.txt");
+
+                if (System.IO.File.Exists(path))
+                {
+                   
+
+                    XDocument xml = XDocument.Parse(System.IO.File.ReadAllText(path));
+                    xml.Root.Element(oki.nomeNodo).Remove();
+                    string final = xml.ToString();
+                    System.IO.File.WriteAllText(path, final);
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+
+        }
+
+        public static void  SaveToStorage(object ok)
+        {
+            try
+            {
+                Class1 oki = ok as Class1;
+                XElement XmlItems = new XElement("Items");
+                var nomeElemento = "Item" + DateTime.Now.Ticks;
+
+
+                var path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "History.txt");
+
+                string final = "";
+                if (!System.IO.File.Exists(path))
+                {
+                    using (System.IO.File.Create(path))
+                    {
+                        var paria = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var xmlDoc = new XDocument();
+                        XmlItems.Add(new XElement(nomeElemento,
+                            new XAttribute("titolo", paria),
+                            new XAttribute("ImageUri", oki.ImageUri)));
+                        xmlDoc.Add(XmlItems);
+                        final = xmlDoc.ToString();
+                    }
+                }
+                else
+                {
+                    string s = "";
+                    s = System.IO.File.ReadAllText(path);
+                    if (s == "" || s == "<Items />") // se il file ha un contenuto irrilevante allora crealo
+                    {
+                        s = "";
+                        var paria = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var xmlDoc = new XDocument();
+                        XmlItems.Add(new XElement(nomeElemento,
+                            new XAttribute("titolo", paria),
+                            new XAttribute("ImageUri", oki.ImageUri)));
+                        xmlDoc.Add(XmlItems);
+                        final = xmlDoc.ToString();
+                    }
+                    else
+                    {
+                        var nonCiso = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var nonCisoToo = XDocument.Parse(s); // aggiunge un nodo in cima
+                        nonCisoToo.Root.FirstNode.AddBeforeSelf(new XElement(nomeElemento,
+                            new XAttribute("titolo", nonCiso),
+                            new XAttribute("ImageUri", oki.ImageUri)));
+                        final = nonCisoToo.ToString();
+                    }
+                }
+
+                System.IO.File.WriteAllText(path, final);
+
+
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+
+
+  
+    class Class1
+    {
+        
+        [DataMember]
+        public bool link { get; set; }
+        [DataMember]
+        public string LinkOTesto { get; set; }
+        [DataMember]
+        public Uri ImageUri { get; set; }
+        [DataMember]
+        public Image ImageUri1 { get; set; }
+        [DataMember]
+        public ImageSource ImageUri2 { get; set; }
+        [DataMember]
+        public string nomeNodo { get; set; }
+
+    }
+
+
+}
