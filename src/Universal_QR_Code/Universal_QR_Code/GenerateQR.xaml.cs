@@ -1,5 +1,5 @@
 using Plugin.Toast;
-using QRCoder.PayloadGenerator;
+using static QRCoder.PayloadGenerator;
 using System;
 using ZXing.Mobile;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-using GenerateQR;
+using static Universal_QR_Code.GenerateQR;
 using System;
 using System.Collections.Generic;
 using System.IO;

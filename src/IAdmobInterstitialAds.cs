@@ -1,0 +1,7 @@
+namespace Universal_QR_Code
+{
+    public interface IAdmobInterstitialAds
+    {
+        void ShowAd();
+    }
+}

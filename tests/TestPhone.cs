@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ConsolePhone;
+using QRCoder;
+using StbImageSharp;
+using ZXing;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // The console phone in a test: its own HOME, the user's answers given up front, the output lines kept.
+    public sealed class TestPhone : IDisposable
+    {
+        public readonly string Home = Directory.CreateTempSubdirectory("codex").FullName;
+        public readonly List<string> Output = new();
+        readonly Queue<string> answers;
+        public string Screen;
+
+        public TestPhone(params string[] answers)
+        {
+            this.answers = new Queue<string>(answers);
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Phone = new Phone(Output.Add, question => this.answers.Dequeue());
+            Screen = Phone.Start();
+        }
+
+        public Phone Phone { get; }
+        public string History => File.ReadAllText(Path.Combine(Home, "Documents", "History.txt"));
+
+        public string Do(string command, params string[] answers)
+        {
+            foreach (var answer in answers) this.answers.Enqueue(answer);
+            return Screen = Phone.Do(command);
+        }
+
+        public string Picture(string text)
+        {
+            var path = Path.Combine(Home, Guid.NewGuid() + ".png");
+            File.WriteAllBytes(path, new PngByteQRCode(new QRCodeGenerator().CreateQrCode(text, QRCodeGenerator.ECCLevel.M)).GetGraphic(8));
+            return path;
+        }
+
+        public static string Decode(byte[] picture)
+        {
+            var image = ImageResult.FromMemory(picture, ColorComponents.RedGreenBlueAlpha);
+            return new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(image.Data, image.Width, image.Height, RGBLuminanceSource.BitmapFormat.RGBA32))?.Text;
+        }
+
+        public void Dispose() => Directory.Delete(Home, true);
+    }
+}
