@@ -89,9 +89,9 @@ namespace ConsolePhone
             {
                 if (view is Button button) yield return (new[] { button.StyleId, button.Text }, button.SendClicked);
                 if (view.GestureRecognizers.Count > 0)
-                    yield return (new[] { view.StyleId, Text(Visible(view)) }, () => { foreach (var g in view.GestureRecognizers) g.SendTapped(view); });
+                    yield return (Labels(Visible(view)).Append(view.StyleId).ToArray(), () => { foreach (var g in view.GestureRecognizers) g.SendTapped(view); });
                 if (view is ListView list)
-                    foreach (var row in Rows(list)) yield return (new[] { Text(Visible(row.View)) }, () => list.SendItemTapped(row.Item));
+                    foreach (var row in Rows(list)) yield return (Labels(Visible(row.View)).ToArray(), () => list.SendItemTapped(row.Item));
                 if (view is CollectionView collection)
                     foreach (var target in Targets(Rows(collection).SelectMany(r => Visible(r.View)))) yield return target;
             }
@@ -141,7 +141,8 @@ namespace ConsolePhone
                 foreach (var shown in Visible(child)) yield return shown;
         }
 
-        static string Text(IEnumerable<View> views) => string.Join(" ", views.OfType<Label>().Select(l => l.Text));
+        static IEnumerable<string> Labels(IEnumerable<View> views) => views.OfType<Label>().Select(l => l.Text);
+        static string Text(IEnumerable<View> views) => string.Join(" ", Labels(views));
 
         public string Screen()
         {
