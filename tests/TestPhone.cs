@@ -42,6 +42,16 @@ namespace Tests
             return path;
         }
 
+        public string NoCodePicture()
+        {
+            var path = Path.Combine(Home, "landscape.png");
+            var pixels = new byte[64 * 64 * 3];
+            for (var i = 0; i < pixels.Length; i++) pixels[i] = (byte)(i * 7 % 251);
+            using var file = File.Create(path);
+            new StbImageWriteSharp.ImageWriter().WritePng(pixels, 64, 64, StbImageWriteSharp.ColorComponents.RedGreenBlue, file);
+            return path;
+        }
+
         public static string Decode(byte[] picture)
         {
             var image = ImageResult.FromMemory(picture, ColorComponents.RedGreenBlueAlpha);
