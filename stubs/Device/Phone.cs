@@ -65,6 +65,7 @@ namespace ConsolePhone
 
         bool Camera(string file)
         {
+            if (!File.Exists(file)) return false;
             var picture = File.ReadAllBytes(file);
             var pages = Navigation.NavigationStack.SelectMany(p => p is TabbedPage t ? t.Children : new[] { p }).OfType<ContentPage>();
             foreach (var scanner in pages.SelectMany(p => Visible(p.Content)).OfType<ZXingScannerView>().ToList())
