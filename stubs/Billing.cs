@@ -41,8 +41,8 @@ namespace Plugin.InAppBilling
         }
     }
 
-    public enum ItemType { InAppPurchase, Subscription }
-    public enum PurchaseState { Purchased, Canceled, Pending }
+    public enum ItemType { Subscription }
+    public enum PurchaseState { Purchased }
 
     public class InAppBillingPurchase
     {

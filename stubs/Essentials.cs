@@ -29,7 +29,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {
@@ -96,7 +96,7 @@ namespace Xamarin.Essentials
         public static Task RequestAsync(ShareFileRequest request) { PhoneHost.Show("file shared: " + request.File.FullPath); return Task.CompletedTask; }
     }
 
-    public enum DisplayOrientation { Unknown, Portrait, Landscape }
+    public enum DisplayOrientation { Portrait, Landscape }
 
     public readonly record struct DisplayInfo(double Width, double Height, DisplayOrientation Orientation);
 

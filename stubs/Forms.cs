@@ -340,7 +340,7 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Xaml
 {
-    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class XamlCompilationAttribute : Attribute { public XamlCompilationAttribute(XamlCompilationOptions options) { } }
@@ -353,7 +353,7 @@ namespace Xamarin.Forms.PlatformConfiguration
 
 namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
 {
-    public enum UIModalPresentationStyle { FullScreen, FormSheet }
+    public enum UIModalPresentationStyle { FormSheet }
 
     // iOS only: no effect on the Android stand-in phone.
     public static class PageExtensions

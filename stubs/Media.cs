@@ -26,7 +26,7 @@ namespace Plugin.Media
 
 namespace Plugin.Media.Abstractions
 {
-    public enum PhotoSize { Small, Medium, Large, Full }
+    public enum PhotoSize { Full }
 
     public class PickMediaOptions
     {

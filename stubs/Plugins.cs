@@ -21,7 +21,7 @@ namespace Plugin.Toast
 
 namespace Plugin.Toast.Abstractions
 {
-    public enum ToastLength { Short, Long }
+    public enum ToastLength { Short }
 }
 
 namespace Microsoft.AppCenter.Analytics
