@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using ConsolePhone;
 using QRCoder;
-using StbImageSharp;
+using Universal_QR_Code;
 using ZXing;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -52,11 +52,8 @@ namespace Tests
             return path;
         }
 
-        public static string Decode(byte[] picture)
-        {
-            var image = ImageResult.FromMemory(picture, ColorComponents.RedGreenBlueAlpha);
-            return new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(image.Data, image.Width, image.Height, RGBLuminanceSource.BitmapFormat.RGBA32))?.Text;
-        }
+        // Read back with the app's own ShareorSave.ReadQR, as DecodedQRfromFILE does.
+        public static string Decode(byte[] picture) => new MultiFormatReader().decode(new ShareorSave().ReadQR(picture))?.Text;
 
         public void Dispose() => Directory.Delete(Home, true);
     }
