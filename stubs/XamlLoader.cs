@@ -113,7 +113,6 @@ namespace Xamarin.Forms.Xaml
                     value = named != null ? named.GetValue(null) : Color.FromHex(text);
                 }
                 else if (type == typeof(ImageSource)) value = ImageSource.FromFile(text);
-                else if (type.IsEnum) value = Enum.Parse(type, text);
                 else value = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             }
             property.SetValue(target, value);
