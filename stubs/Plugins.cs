@@ -1,8 +1,9 @@
 // Stand-ins for Xam.Plugins.Toast (Plugin.Toast), Microsoft.AppCenter.Analytics and
 // Amporis.Xamarin.Forms.ColorPicker: a toast and an analytics event each write their line on the phone's
-// output; the colour dialog asks the phone's user for a hex colour (an empty answer cancels: the default stays).
+// output; the colour dialog asks the phone's user for a hex colour (asked again until it is one; an empty answer cancels: the default stays).
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Stubs;
 
@@ -50,7 +51,9 @@ namespace Amporis.Xamarin.Forms.ColorPicker
     {
         public static Task<Color> Show(global::Xamarin.Forms.Layout parent, string title, Color defaultColor, ColorDialogSettings settings)
         {
-            var answer = PhoneHost.Ask(title + ": a hex colour (empty line cancels)").Trim();
+            string answer;
+            do answer = PhoneHost.Ask(title + ": a hex colour (empty line cancels)").Trim();
+            while (answer != "" && !Regex.IsMatch(answer, "^#?([0-9A-Fa-f]{3}|[0-9A-Fa-f]{6}|[0-9A-Fa-f]{8})$"));
             return Task.FromResult(answer == "" ? defaultColor : Color.FromHex(answer));
         }
     }

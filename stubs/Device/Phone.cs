@@ -105,7 +105,7 @@ namespace ConsolePhone
             {
                 case Entry entry: entry.Text = value; return true;
                 case Switch toggle: toggle.IsToggled = value == "on"; return true;
-                case Stepper stepper: stepper.Value = double.Parse(value); return true;
+                case Stepper stepper when double.TryParse(value, out var number): stepper.Value = number; return true;
                 case Picker picker when picker.ItemsSource.Contains(value): picker.SelectedItem = value; return true;
                 default: return false;
             }
