@@ -88,9 +88,8 @@ namespace Xamarin.Forms
             {
                 var kept = Math.Clamp(value, minimum, maximum);
                 if (kept == this.value) return;
-                var old = this.value;
                 this.value = kept;
-                ValueChanged?.Invoke(this, new ValueChangedEventArgs(old, kept));
+                ValueChanged?.Invoke(this, new ValueChangedEventArgs(kept));
             }
         }
     }
@@ -147,12 +146,7 @@ namespace Xamarin.Forms
     public class ItemTappedEventArgs : EventArgs { public ItemTappedEventArgs(object item) => Item = item; public object Item { get; } }
     public class SelectionChangedEventArgs : EventArgs { public IReadOnlyList<object> CurrentSelection { get; } = new List<object>(); }
 
-    public class ValueChangedEventArgs : EventArgs
-    {
-        public ValueChangedEventArgs(double oldValue, double newValue) { OldValue = oldValue; NewValue = newValue; }
-        public double OldValue { get; }
-        public double NewValue { get; }
-    }
+    public class ValueChangedEventArgs : EventArgs { public ValueChangedEventArgs(double newValue) => NewValue = newValue; public double NewValue { get; } }
 
     public class Page : VisualElement
     {

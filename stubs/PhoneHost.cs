@@ -9,8 +9,8 @@ namespace Stubs
 {
     public static class PhoneHost
     {
-        public static Action<string> Show = Console.WriteLine;
-        public static Func<string, string> Ask = question => { Console.WriteLine("? " + question); return Console.ReadLine() ?? ""; };
+        public static Action<string> Show;
+        public static Func<string, string> Ask;
         public static MainLoop Loop;
     }
 
