@@ -47,6 +47,15 @@ namespace Tests
         }
 
         [Fact]
+        public void EmailTooLongForAQRCodeStaysOnTheForm()
+        {
+            using var phone = OnForm("Email");
+            phone.Do("set tomail a@example.com");
+            var form = phone.Do("set bodymail " + new string('x', 3000));
+            Assert.Equal(form, phone.Do("tap Generate"));
+        }
+
+        [Fact]
         public void SaveWritesThePictureAndShareSharesIt()
         {
             using var phone = OnForm("Url");

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Universal_QR_Code;
 using Xamarin.Forms;
 using Xunit;
 using ZXing.Mobile;
+using ZXing.Net.Mobile.Forms;
 
 namespace Tests
 {
@@ -30,6 +32,20 @@ namespace Tests
             Assert.Contains("text shared: hello world", phone.Output);
             Assert.Contains("titolo=\"hello world\"", phone.History);
             Assert.Contains("titolo=\"https://example.com/a\"", phone.History);
+        }
+
+        [Fact]
+        public void ResultsRaisedBeforeThePushRunsOpenOneDecodedPage()
+        {
+            using var phone = new TestPhone("y");
+            var navigation = (NavigationPage)phone.Phone.App.MainPage;
+            var scan = (MainPage)((TabbedPage)navigation.CurrentPage).Children[0];
+            var scanner = ((Grid)((StackLayout)scan.Content).Children[0]).Children.OfType<ZXingScannerView>().Single();
+            var frame = File.ReadAllBytes(phone.Picture("hello"));
+            scanner.SendFrame(frame);
+            scanner.SendFrame(frame);
+            Stubs.PhoneHost.Loop.RunUntilIdle();
+            Assert.Equal(2, navigation.NavigationStack.Count);
         }
 
         [Fact]

@@ -139,18 +139,23 @@ namespace Universal_QR_Code
         }
         async void generalGenerator(string payload)
         {
-            var value = payload;
-            var qr = new QRCoder.QRCodeGenerator().CreateQrCode(value, QRCoder.QRCodeGenerator.ECCLevel.M);
-            var q = new QRCoder.BitmapByteQRCode(qr);
-            Xamarin.Forms.Color c = Xamarin.Forms.Color.White;
-            string myValue3 = Preferences.Get("backColorQR", c.ToHex()).Remove(1, 2);
-            qrCodeImage = q.GetGraphic(20, "#000000", myValue3);
+            try
+            {
+                var value = payload;
+                var qr = new QRCoder.QRCodeGenerator().CreateQrCode(value, QRCoder.QRCodeGenerator.ECCLevel.M);
+                var q = new QRCoder.BitmapByteQRCode(qr);
+                Xamarin.Forms.Color c = Xamarin.Forms.Color.White;
+                string myValue3 = Preferences.Get("backColorQR", c.ToHex()).Remove(1, 2);
+                qrCodeImage = q.GetGraphic(20, "#000000", myValue3);
 
-            GeneratedQR st = new GeneratedQR();
-            st.BindingContext = qrCodeImage;
-            await Navigation.PushAsync(st);
+                GeneratedQR st = new GeneratedQR();
+                st.BindingContext = qrCodeImage;
+                await Navigation.PushAsync(st);
+            }
+            catch (Exception)
+            {
 
-
+            }
         }
 
         async void GeneraQRCode(string value)

@@ -112,8 +112,9 @@ namespace Universal_QR_Code
         async void ScannerQRControl_OnScanResult(Result result) {
             try
             {
-                if (Navigation.NavigationStack.Count <= 1)
+                if (Navigation.NavigationStack.Count <= 1 && scannerQRControl.IsAnalyzing)
                 {
+                    scannerQRControl.IsAnalyzing = false;
                     App.historydasalvare = true;
                     App.risultato = result.Text;
                     Device.BeginInvokeOnMainThread(async () =>
@@ -217,6 +218,7 @@ namespace Universal_QR_Code
             {
                 base.OnAppearing();
                 DecodedQR.decodepage = true;
+                scannerQRControl.IsAnalyzing = true;
                 CheckAdDisplay();
             }
             catch (Exception) { }
