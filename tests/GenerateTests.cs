@@ -39,19 +39,16 @@ namespace Tests
         }
 
         [Fact]
-        public void GenerateWithTheTextUntouchedStaysOnTheForm()
+        public void GenerateWithTheTextUntouchedOrAnEmailTooLongForAQRCodeStaysOnTheForm()
         {
             using var phone = OnForm("Text");
             var form = phone.Screen;
             Assert.Equal(form, phone.Do("tap Generate"));
-        }
 
-        [Fact]
-        public void EmailTooLongForAQRCodeStaysOnTheForm()
-        {
-            using var phone = OnForm("Email");
+            phone.Do("back");
+            phone.Do("tap Email");
             phone.Do("set tomail a@example.com");
-            var form = phone.Do("set bodymail " + new string('x', 3000));
+            form = phone.Do("set bodymail " + new string('x', 3000));
             Assert.Equal(form, phone.Do("tap Generate"));
         }
 
