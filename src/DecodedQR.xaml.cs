@@ -97,18 +97,18 @@ namespace Universal_QR_Code
 
             }
 
-            Class1 webcheck = new Class1();
-            webcheck.LinkOTesto = ok;
+            HistoryItem historyItem = new HistoryItem();
+            historyItem.LinkOTesto = ok;
             if (risultatoURI || guard.Contains("www.") || guard.Contains("http:") || guard.Contains(".it") || guard.Contains(".com"))
             {
 
-                webcheck.ImageUri = new Uri("ms-appx:///Assets/Microsoft_Edge_logo.png");
+                historyItem.ImageUri = new Uri("ms-appx:///Assets/Microsoft_Edge_logo.png");
 
             }
             else
             {
 
-                webcheck.ImageUri = new Uri("ms-appx:///Assets/default_textlogo.png");
+                historyItem.ImageUri = new Uri("ms-appx:///Assets/default_textlogo.png");
 
             }
 
@@ -118,7 +118,7 @@ namespace Universal_QR_Code
 
             if (App.historydasalvare)
             {
-                SalvaHistory.SaveToStorage(webcheck);
+                SalvaHistory.SaveToStorage(historyItem);
             }
 
 

@@ -32,7 +32,7 @@ namespace Universal_QR_Code
 
             }
         }
-        ObservableCollection<Class1> listaHistory = new ObservableCollection<Class1>();
+        ObservableCollection<HistoryItem> listaHistory = new ObservableCollection<HistoryItem>();
 
         public async void SyncIOList()
         {
@@ -60,28 +60,28 @@ namespace Universal_QR_Code
                         {
                             link = "http://" + link;
                         }
-                        Class1 lcl = new Class1();
-                        lcl.LinkOTesto = link;
+                        HistoryItem historyItem = new HistoryItem();
+                        historyItem.LinkOTesto = link;
                         if (linkWellFormed == true || link.ToLower().Contains("www.") == true || link.ToLower().Contains("http:") == true || link.ToLower().Contains(".it") == true || link.ToLower().Contains(".com") == true)
                         {
-                            lcl.ImageUri2 = ImageSource.FromFile("link48.png");
-                            lcl.link = true;
+                            historyItem.ImageUri2 = ImageSource.FromFile("link48.png");
+                            historyItem.link = true;
                         }
                         else
                         {
                             Image testo = new Image();
                             testo.Source = ImageSource.FromResource("Universal_QR_Code.Immagini.default_textlogo.png", typeof(QRHistory).GetType().Assembly);
-                            lcl.ImageUri2 = ImageSource.FromFile("text48.png");
-                            lcl.link = false;
+                            historyItem.ImageUri2 = ImageSource.FromFile("text48.png");
+                            historyItem.link = false;
                         }
                         if (node.Name.ToString() == "Item1")
                         {
                             n = true;
                             node.Name = "Item" + x++;
                         }
-                        lcl.nomeNodo = node.Name.ToString();
+                        historyItem.nomeNodo = node.Name.ToString();
 
-                        listaHistory.Add(lcl);
+                        listaHistory.Add(historyItem);
                     }
                     listhistory.ItemsSource = listaHistory;
 
@@ -126,12 +126,12 @@ namespace Universal_QR_Code
             {
                 var mi = ((MenuItem)sender);
 
-                var todo = mi.CommandParameter as Class1;
+                var historyItem = mi.CommandParameter as HistoryItem;
 
                 // remove item from collection and synchronize 
-                listaHistory.Remove(todo);
+                listaHistory.Remove(historyItem);
                 listhistory.ItemsSource = listaHistory;
-                SalvaHistory.RemoveItemFromList(todo);
+                SalvaHistory.RemoveItemFromList(historyItem);
             }
             catch (Exception)
             {
@@ -155,7 +155,7 @@ namespace Universal_QR_Code
             {
                 App.historydasalvare = false;
 
-                App.risultato = (e.Item as Class1).LinkOTesto;
+                App.risultato = (e.Item as HistoryItem).LinkOTesto;
 
 
                 await Navigation.PushAsync(new DecodedQR());

@@ -18,11 +18,11 @@ namespace Universal_QR_Code
             string r = "[\x00-\x08\x0B\x0C\x0E-\x1F\x7F]";
             return Regex.Replace(txt, r, "", RegexOptions.Compiled);
         }
-        public static void RemoveItemFromList(object ok)
+        public static void RemoveItemFromList(object item)
         {
             try
             {
-                Class1 oki = ok as Class1;
+                HistoryItem historyItem = item as HistoryItem;
                 string path =  System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "History.txt");
 
                 if (System.IO.File.Exists(path))
@@ -30,7 +30,7 @@ namespace Universal_QR_Code
                    
 
                     XDocument xml = XDocument.Parse(System.IO.File.ReadAllText(path));
-                    xml.Root.Element(oki.nomeNodo).Remove();
+                    xml.Root.Element(historyItem.nomeNodo).Remove();
                     string final = xml.ToString();
                     System.IO.File.WriteAllText(path, final);
                 }
@@ -42,11 +42,11 @@ namespace Universal_QR_Code
 
         }
 
-        public static void  SaveToStorage(object ok)
+        public static void  SaveToStorage(object item)
         {
             try
             {
-                Class1 oki = ok as Class1;
+                HistoryItem historyItem = item as HistoryItem;
                 XElement XmlItems = new XElement("Items");
                 var nomeElemento = "Item" + DateTime.Now.Ticks;
 
@@ -58,11 +58,11 @@ namespace Universal_QR_Code
                 {
                     using (System.IO.File.Create(path))
                     {
-                        var paria = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var paria = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
                         var xmlDoc = new XDocument();
                         XmlItems.Add(new XElement(nomeElemento,
                             new XAttribute("titolo", paria),
-                            new XAttribute("ImageUri", oki.ImageUri)));
+                            new XAttribute("ImageUri", historyItem.ImageUri)));
                         xmlDoc.Add(XmlItems);
                         final = xmlDoc.ToString();
                     }
@@ -74,21 +74,21 @@ namespace Universal_QR_Code
                     if (s == "" || s == "<Items />") // se il file ha un contenuto irrilevante allora crealo
                     {
                         s = "";
-                        var paria = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var paria = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
                         var xmlDoc = new XDocument();
                         XmlItems.Add(new XElement(nomeElemento,
                             new XAttribute("titolo", paria),
-                            new XAttribute("ImageUri", oki.ImageUri)));
+                            new XAttribute("ImageUri", historyItem.ImageUri)));
                         xmlDoc.Add(XmlItems);
                         final = xmlDoc.ToString();
                     }
                     else
                     {
-                        var nonCiso = ReplaceHexadecimalSymbols(oki.LinkOTesto.ToString());
+                        var nonCiso = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
                         var nonCisoToo = XDocument.Parse(s); // aggiunge un nodo in cima
                         nonCisoToo.Root.FirstNode.AddBeforeSelf(new XElement(nomeElemento,
                             new XAttribute("titolo", nonCiso),
-                            new XAttribute("ImageUri", oki.ImageUri)));
+                            new XAttribute("ImageUri", historyItem.ImageUri)));
                         final = nonCisoToo.ToString();
                     }
                 }
@@ -106,7 +106,7 @@ namespace Universal_QR_Code
 
 
   
-    class Class1
+    class HistoryItem
     {
         
         [DataMember]
