@@ -31,8 +31,7 @@ namespace Universal_QR_Code
 
                     XDocument xml = XDocument.Parse(System.IO.File.ReadAllText(path));
                     xml.Root.Element(historyItem.nomeNodo).Remove();
-                    string final = xml.ToString();
-                    System.IO.File.WriteAllText(path, final);
+                    System.IO.File.WriteAllText(path, xml.ToString());
                 }
             }
             catch (Exception)
@@ -58,10 +57,10 @@ namespace Universal_QR_Code
                 {
                     using (System.IO.File.Create(path))
                     {
-                        var paria = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
+                        var titolo = ReplaceHexadecimalSymbols(historyItem.LinkOTesto);
                         var xmlDoc = new XDocument();
                         XmlItems.Add(new XElement(nomeElemento,
-                            new XAttribute("titolo", paria),
+                            new XAttribute("titolo", titolo),
                             new XAttribute("ImageUri", historyItem.ImageUri)));
                         xmlDoc.Add(XmlItems);
                         final = xmlDoc.ToString();
@@ -69,27 +68,25 @@ namespace Universal_QR_Code
                 }
                 else
                 {
-                    string s = "";
-                    s = System.IO.File.ReadAllText(path);
+                    string s = System.IO.File.ReadAllText(path);
                     if (s == "" || s == "<Items />") // se il file ha un contenuto irrilevante allora crealo
                     {
-                        s = "";
-                        var paria = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
+                        var titolo = ReplaceHexadecimalSymbols(historyItem.LinkOTesto);
                         var xmlDoc = new XDocument();
                         XmlItems.Add(new XElement(nomeElemento,
-                            new XAttribute("titolo", paria),
+                            new XAttribute("titolo", titolo),
                             new XAttribute("ImageUri", historyItem.ImageUri)));
                         xmlDoc.Add(XmlItems);
                         final = xmlDoc.ToString();
                     }
                     else
                     {
-                        var nonCiso = ReplaceHexadecimalSymbols(historyItem.LinkOTesto.ToString());
-                        var nonCisoToo = XDocument.Parse(s); // aggiunge un nodo in cima
-                        nonCisoToo.Root.FirstNode.AddBeforeSelf(new XElement(nomeElemento,
-                            new XAttribute("titolo", nonCiso),
+                        var titolo = ReplaceHexadecimalSymbols(historyItem.LinkOTesto);
+                        var xmlDoc = XDocument.Parse(s); // aggiunge un nodo in cima
+                        xmlDoc.Root.FirstNode.AddBeforeSelf(new XElement(nomeElemento,
+                            new XAttribute("titolo", titolo),
                             new XAttribute("ImageUri", historyItem.ImageUri)));
-                        final = nonCisoToo.ToString();
+                        final = xmlDoc.ToString();
                     }
                 }
 
