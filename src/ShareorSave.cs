@@ -30,18 +30,18 @@ namespace Universal_QR_Code
         // No caller in the app.
         public void CheckSizeCamera() { }
 
-        public void SaveQR(byte[] vs) => Save(vs);
+        public void SaveQR(byte[] image) => Save(image);
 
         public async void ShareQR(byte[] value) =>
             await Share.RequestAsync(new ShareFileRequest { Title = "QR Code", File = new ShareFile(Save(value)) });
 
-        // A PNG of about v x v pixels: black modules on the background colour (#AARRGGBB).
-        public byte[] GenerateQR(string value, int v, string myValue3)
+        // A PNG of about size x size pixels: black modules on the background colour (#AARRGGBB).
+        public byte[] GenerateQR(string value, int size, string backColorQR)
         {
             var data = new QRCodeGenerator().CreateQrCode(value, QRCodeGenerator.ECCLevel.M);
-            var back = Color.FromHex(myValue3);
+            var back = Color.FromHex(backColorQR);
             var light = new[] { back.R, back.G, back.B, back.A };
-            return new PngByteQRCode(data).GetGraphic(Math.Max(1, v / data.ModuleMatrix.Count), new byte[] { 0, 0, 0, 255 },
+            return new PngByteQRCode(data).GetGraphic(Math.Max(1, size / data.ModuleMatrix.Count), new byte[] { 0, 0, 0, 255 },
                 Array.ConvertAll(light, c => (byte)Math.Round(c * 255)), true);
         }
 

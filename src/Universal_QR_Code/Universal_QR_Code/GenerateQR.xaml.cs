@@ -22,10 +22,10 @@ namespace Universal_QR_Code
             ZXing.BinaryBitmap ReadQR(byte[] value);
             void UpdateFolderStatus(string path);
             void DoSpecialTask();
-            void SaveQR(byte[] vs);
+            void SaveQR(byte[] image);
             void ShareQR(byte[] value);
             void CheckSizeCamera();
-            byte[] GenerateQR(string value,int v, string myValue3);
+            byte[] GenerateQR(string value,int size, string backColorQR);
         }
             public GenerateQR()
         {
@@ -141,16 +141,14 @@ namespace Universal_QR_Code
         {
             try
             {
-                var value = payload;
-                var qr = new QRCoder.QRCodeGenerator().CreateQrCode(value, QRCoder.QRCodeGenerator.ECCLevel.M);
+                var qr = new QRCoder.QRCodeGenerator().CreateQrCode(payload, QRCoder.QRCodeGenerator.ECCLevel.M);
                 var q = new QRCoder.BitmapByteQRCode(qr);
-                Xamarin.Forms.Color c = Xamarin.Forms.Color.White;
-                string myValue3 = Preferences.Get("backColorQR", c.ToHex()).Remove(1, 2);
-                qrCodeImage = q.GetGraphic(20, "#000000", myValue3);
+                string backColorQR = Preferences.Get("backColorQR", Color.White.ToHex()).Remove(1, 2);
+                qrCodeImage = q.GetGraphic(20, "#000000", backColorQR);
 
-                GeneratedQR st = new GeneratedQR();
-                st.BindingContext = qrCodeImage;
-                await Navigation.PushAsync(st);
+                GeneratedQR generatedPage = new GeneratedQR();
+                generatedPage.BindingContext = qrCodeImage;
+                await Navigation.PushAsync(generatedPage);
             }
             catch (Exception)
             {
@@ -162,14 +160,13 @@ namespace Universal_QR_Code
         {
             try
             {
-                var maxVal = 300d;
-                var steppervalue = Preferences.Get("steppervalue", maxVal);
-                Xamarin.Forms.Color c = Xamarin.Forms.Color.White;
-                var myValue3 = Preferences.Get("backColorQR", c.ToHex());
-                qrCodeImage = DependencyService.Get<IShareorSave>().GenerateQR(value, Convert.ToInt32(steppervalue),myValue3);
-                GeneratedQR st = new GeneratedQR();
-                st.BindingContext = qrCodeImage;
-                await Navigation.PushAsync(st);
+                var defaultvalstep = 300d;
+                var steppervalue = Preferences.Get("steppervalue", defaultvalstep);
+                var backColorQR = Preferences.Get("backColorQR", Color.White.ToHex());
+                qrCodeImage = DependencyService.Get<IShareorSave>().GenerateQR(value, Convert.ToInt32(steppervalue),backColorQR);
+                GeneratedQR generatedPage = new GeneratedQR();
+                generatedPage.BindingContext = qrCodeImage;
+                await Navigation.PushAsync(generatedPage);
                 try
                 {
                 Analytics.TrackEvent("generated_qr_riuscito");
