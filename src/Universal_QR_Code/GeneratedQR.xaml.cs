@@ -11,7 +11,7 @@ namespace Universal_QR_Code
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GeneratedQR : ContentPage
     {
-        String file7;
+        String savedFile;
 
         byte[] qrCodeImage = new byte[0];
         public GeneratedQR()
@@ -44,8 +44,7 @@ namespace Universal_QR_Code
                         Analytics.TrackEvent("saved_generated_qr_riuscito");
                         #endregion
                         #region analyticsPULSANTE
-                        IFirebaseAnalyticsService instance = DependencyService.Get<IFirebaseAnalyticsService>();
-                        instance?.LogEvent("saved_generated_qr_riuscito");
+                        DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("saved_generated_qr_riuscito");
                         #endregion
 
                     }
@@ -71,17 +70,17 @@ namespace Universal_QR_Code
             {
                     if (Device.RuntimePlatform == "Android")
                 {
-                    String dic = DependencyService.Get<IShareorSave>().GetFolderImagePublic();
-                    string myFilename = string.Format("{0}", DateTime.Now.Ticks);
+                    String picturesFolder = DependencyService.Get<IShareorSave>().GetFolderImagePublic();
+                    string myFilename = DateTime.Now.Ticks.ToString();
 
                     string folderName = "QRCode";
-                    string hola = dic + "/" + folderName;
+                    string folderPath = picturesFolder + "/" + folderName;
 
-                    Directory.CreateDirectory(hola);
+                    Directory.CreateDirectory(folderPath);
 
-                    file7 = Path.Combine(hola, myFilename + "qr.jpg");
-                    File.WriteAllBytes(file7, qrCodeImage);
-                    DependencyService.Get<IShareorSave>().UpdateFolderStatus(file7);
+                    savedFile = Path.Combine(folderPath, myFilename + "qr.jpg");
+                    File.WriteAllBytes(savedFile, qrCodeImage);
+                    DependencyService.Get<IShareorSave>().UpdateFolderStatus(savedFile);
 
                 }
                 else
@@ -107,7 +106,7 @@ private async void share_Clicked(object sender, EventArgs e)
                 await Share.RequestAsync(new ShareFileRequest
                 {
                     Title = "QR Code",
-                    File = new ShareFile(file7)
+                    File = new ShareFile(savedFile)
 
 
 
@@ -136,8 +135,7 @@ try
                 Analytics.TrackEvent("shared_generated_qr_riuscito");
                 #endregion
                 #region analyticsPULSANTE
-                IFirebaseAnalyticsService instance = DependencyService.Get<IFirebaseAnalyticsService>();
-                instance?.LogEvent("shared_generated_qr_riuscito");
+                DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("shared_generated_qr_riuscito");
                 #endregion
 
             }
