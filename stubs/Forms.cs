@@ -308,7 +308,6 @@ namespace Xamarin.Forms
         public string File { get; private init; }
         public Func<Stream> Stream { get; private init; }
         public static ImageSource FromFile(string file) => new() { File = file };
-        public static ImageSource FromResource(string resource, Assembly assembly) => new() { File = resource };
         public static ImageSource FromStream(Func<Stream> stream) => new() { Stream = stream };
     }
 

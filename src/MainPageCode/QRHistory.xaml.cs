@@ -69,8 +69,6 @@ namespace Universal_QR_Code
                         }
                         else
                         {
-                            Image testo = new Image();
-                            testo.Source = ImageSource.FromResource("Universal_QR_Code.Immagini.default_textlogo.png", typeof(QRHistory).GetType().Assembly);
                             historyItem.ImageUri2 = ImageSource.FromFile("text48.png");
                             historyItem.link = false;
                         }
@@ -89,19 +87,18 @@ namespace Universal_QR_Code
                     {
                         // if exsits at least one item1
 
-                        string str = doc.ToString();
-                        File.WriteAllText(filename, str);
+                        File.WriteAllText(filename, doc.ToString());
 
                     }
                     try
                     {
-                            Microsoft.AppCenter.Analytics.Analytics.TrackEvent("lista_history_items", new Dictionary<string, string> { { "items", listaHistory.Count().ToString() } });
+                            Microsoft.AppCenter.Analytics.Analytics.TrackEvent("lista_history_items", new Dictionary<string, string> { { "items", listaHistory.Count.ToString() } });
 
 
                             var FBAnalytics = DependencyService.Get<IFirebaseAnalyticsService>();
                             if (FBAnalytics != null)
                             {
-                                FBAnalytics.LogEvent("lista_history_items", "items", listaHistory.Count().ToString());
+                                FBAnalytics.LogEvent("lista_history_items", "items", listaHistory.Count.ToString());
                             }
                     }
                     catch (Exception)
@@ -124,9 +121,7 @@ namespace Universal_QR_Code
         {
             try
             {
-                var mi = ((MenuItem)sender);
-
-                var historyItem = mi.CommandParameter as HistoryItem;
+                var historyItem = ((MenuItem)sender).CommandParameter as HistoryItem;
 
                 // remove item from collection and synchronize 
                 listaHistory.Remove(historyItem);

@@ -78,9 +78,7 @@ namespace Universal_QR_Code
         {
             try
             {
-                var switchtoggled = e.Value;
-
-                Xamarin.Essentials.Preferences.Set("toggledlink", switchtoggled);
+                Xamarin.Essentials.Preferences.Set("toggledlink", e.Value);
 
 
                 //Log event that user changed state

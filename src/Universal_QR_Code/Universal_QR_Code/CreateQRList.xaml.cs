@@ -50,21 +50,19 @@ namespace Universal_QR_Code
 
         async void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            typeQRname = ((e.CurrentSelection[0]) as DataModel).Title.ToLower();
-            GenerateQR GenerateQR = new GenerateQR();
-            await Navigation.PushAsync(GenerateQR);
+            typeQRname = (e.CurrentSelection[0] as DataModel).Title.ToLower();
+            await Navigation.PushAsync(new GenerateQR());
         }
 
         async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            string param = ((e as TappedEventArgs).Parameter).ToString();
+            string param = (e as TappedEventArgs).Parameter.ToString();
             Frame selezionato = sender as Frame;
             selezionato.BorderColor = Color.WhiteSmoke;
             await Task.Delay(100);
             selezionato.BorderColor = Color.Black;
             typeQRname = param.ToLower();
-            GenerateQR GenerateQR = new GenerateQR();
-            await Navigation.PushAsync(GenerateQR);
+            await Navigation.PushAsync(new GenerateQR());
         }
     }
 

@@ -49,7 +49,7 @@ namespace Universal_QR_Code
             var goal = tmpHeight;
             var minDiff = double.MaxValue;
 
-            foreach (var r in availableResolutions.Where(r => Math.Abs(((double)r.Width / (double)r.Height) - targetRatio) < aspectTolerance))
+            foreach (var r in availableResolutions.Where(r => Math.Abs((double)r.Width / r.Height - targetRatio) < aspectTolerance))
             {
                 if (Math.Abs(r.Height - goal) < minDiff)
                 {
@@ -76,8 +76,7 @@ namespace Universal_QR_Code
         public static async Task<PermissionStatus> CheckPermissionAsync<T>(T permission)
         where T : BasePermission
         {
-            var status = await permission.CheckStatusAsync();
-            return status;
+            return await permission.CheckStatusAsync();
         }
         private async void LoadCamera() {
             try
@@ -291,7 +290,6 @@ namespace Universal_QR_Code
 
         private void Button_Clicked(object sender, EventArgs e)
         {
-            scannerQRControl = null;
             scannerQRControl = new ZXingScannerView();
 
 
