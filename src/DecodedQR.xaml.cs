@@ -66,17 +66,17 @@ namespace Universal_QR_Code
 
 
 
-        public async void CheckResult(string ok)
+        public async void CheckResult(string text)
         {
             bool risultatoURI = false;
-            string guard = ok.ToLower();
-            if (guard.Contains("http") == false && guard.Contains("."))
+            string lowerText = text.ToLower();
+            if (lowerText.Contains("http") == false && lowerText.Contains("."))
             {
-                risultatoURI = Uri.IsWellFormedUriString("http://" + ok, UriKind.Absolute);
+                risultatoURI = Uri.IsWellFormedUriString("http://" + text, UriKind.Absolute);
 
                 if (risultatoURI)
                 {
-                    ok = "http://" + ok;
+                    text = "http://" + text;
                 }
                 else
                 {
@@ -85,9 +85,9 @@ namespace Universal_QR_Code
 
 
             }
-            if (Uri.IsWellFormedUriString(ok, UriKind.Absolute) || risultatoURI == true || (guard.Contains("www") && guard.Contains(" ") == false) || (guard.Contains("www") && guard.Contains("http") && ok.Contains(" ") == false) || (guard.Contains("http") && ok.Contains(" ") == false))
+            if (Uri.IsWellFormedUriString(text, UriKind.Absolute) || risultatoURI == true || (lowerText.Contains("www") && lowerText.Contains(" ") == false) || (lowerText.Contains("www") && lowerText.Contains("http") && text.Contains(" ") == false) || (lowerText.Contains("http") && text.Contains(" ") == false))
             {
-                testoresult.Text = ok;
+                testoresult.Text = text;
                 openlink.IsVisible = true;
 
             }
@@ -98,8 +98,8 @@ namespace Universal_QR_Code
             }
 
             HistoryItem historyItem = new HistoryItem();
-            historyItem.LinkOTesto = ok;
-            if (risultatoURI || guard.Contains("www.") || guard.Contains("http:") || guard.Contains(".it") || guard.Contains(".com"))
+            historyItem.LinkOTesto = text;
+            if (risultatoURI || lowerText.Contains("www.") || lowerText.Contains("http:") || lowerText.Contains(".it") || lowerText.Contains(".com"))
             {
 
                 historyItem.ImageUri = new Uri("ms-appx:///Assets/Microsoft_Edge_logo.png");

@@ -151,10 +151,10 @@ namespace Universal_QR_Code
 			return reader;
         }
 
-        public async void CheckResult(string ok)
+        public async void CheckResult(string text)
         {
             App.historydasalvare = true;
-            App.risultato = ok;
+            App.risultato = text;
             await Navigation.PushAsync(new DecodedQR());
         }
       

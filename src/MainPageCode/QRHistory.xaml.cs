@@ -49,7 +49,7 @@ namespace Universal_QR_Code
                     listaHistory.Clear();
 
                     XDocument doc = XDocument.Parse(File.ReadAllText(filename));
-                    bool n = false;
+                    bool renamedItem1 = false;
                     int x = 2;
                     foreach (XElement node in doc.Root.Nodes().ToArray())
                     {
@@ -74,7 +74,7 @@ namespace Universal_QR_Code
                         }
                         if (node.Name.ToString() == "Item1")
                         {
-                            n = true;
+                            renamedItem1 = true;
                             node.Name = "Item" + x++;
                         }
                         historyItem.nomeNodo = node.Name.ToString();
@@ -83,7 +83,7 @@ namespace Universal_QR_Code
                     }
                     listhistory.ItemsSource = listaHistory;
 
-                    if (n == true)
+                    if (renamedItem1 == true)
                     {
                         // if exsits at least one item1
 
